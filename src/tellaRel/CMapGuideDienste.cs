@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+
+namespace tellaRel
+{
+  /// <summary>
+  /// Holds no state or members yet; constructing it has no effect beyond allocation.
+  /// </summary>
+  public class CMapGuideDienste
+  {
+    public CMapGuideDienste()
+    {
+    }
+  }
+
+  
+}
