@@ -464,6 +464,39 @@ public class CFdoDienste : IDisposable
 		return false;
 	}
 
+	public bool SchreibePolygon(string fcName, ArrayList Umring, SFdoProp cvProp)
+	{
+		if (FeatureKlasseErzeugen(fcName))
+		{
+			IInsert insertCmd;
+			PropertyValueCollection insertPCol;
+			try
+			{
+				insertCmd = (IInsert)m_Connection.CreateCommand(CommandType.CommandType_Insert);
+				insertCmd.SetFeatureClassName(fcName);
+				insertPCol = insertCmd.PropertyValues;
+				PropertyValue propertyValue = PropertyEintragen(insertPCol, "Geometrie");
+				double[] array = DoubleFeldErzeugen(Umring);
+				// The closed ring is the polygon's outer boundary; it has no inner rings.
+				ILinearRing linearRing = m_FgfGeometryFactory.CreateLinearRing(0, Umring.Count * 2, array);
+				IPolygon polygon = m_FgfGeometryFactory.CreatePolygon(linearRing, null);
+				propertyValue.Value = new GeometryValue(m_FgfGeometryFactory.GetFgf(polygon));
+				if (!PropertiesEintragen(insertPCol, cvProp))
+				{
+					return false;
+				}
+				insertCmd.Execute();
+			}
+			catch (Exception ex)
+			{
+				m_ErrAus = ex.Message;
+				return false;
+			}
+			return true;
+		}
+		return false;
+	}
+
 	public bool SchreibeText(string fcName, COS.Punkt P, SFdoProp cvProp)
 	{
 		if (FeatureKlasseErzeugen(fcName))

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using OSGeo.FDO.Schema;
 using OSGeo.FDO.Geometry;
 using OSGeo.FDO.Connections;
-using OSGeo.FDO.Filter;
 using OSGeo.FDO.Commands.Schema;
 using OSGeo.FDO.Commands;
-using OSGeo.FDO.Common;
 
 namespace tellaRel
 {
