@@ -649,6 +649,7 @@ public class CFdoDienste : IDisposable
 			{
 				insertCmd = (IInsert)m_Connection.CreateCommand(CommandType.CommandType_Insert);
 				insertCmd.SetFeatureClassName(fcName);
+				InsertParameterDefinieren(insertCmd);
 				num = 0;
 				// PFeld is read at the same index as cvPropFeld, so it needs at least as many
 				// entries. Otherwise the index exception is caught and false is returned.
@@ -685,6 +686,8 @@ public class CFdoDienste : IDisposable
 					}
 					num++;
 				}
+				IFeatureReader featureReader = insertCmd.Execute();
+				featureReader.Close();
 			}
 			catch (Exception ex)
 			{
@@ -698,6 +701,13 @@ public class CFdoDienste : IDisposable
 
 	public bool InsertParameterDefinieren(IInsert insertCmd)
 	{
+		// Each property takes its value from the parameter that SchreibeTexte sets for every row:
+		// its name with a leading p.
+		string[] namen = { "ENum", "Thema", "Tooltip", "TooltipDyn", "Aktion_Doppelklick", "ParaString", "T1", "T2", "T3", "T4", "D1", "D2", "D3", "Geometrie" };
+		foreach (string name in namen)
+		{
+			PropertyEintragen(insertCmd.PropertyValues, name).Value = new Parameter($"p{name}");
+		}
 		return true;
 	}
 }
