@@ -154,7 +154,7 @@ namespace tellaRel
 			{
 				if (m_Fdo == null)
 					m_Fdo = new CFdoDienste(m_FdoProvider);
-				if (!m_Fdo.VerbindungHerstellen(m_EinSdfPfad, false))
+				if (!m_Fdo.VerbindungHerstellen(m_EinSdfPfad, false) || !m_Fdo.SchemaErzeugen())
 				{
 					m_ErrAus = $"kann SDF: {m_EinSdfPfad} nicht öffnen"; return false;
 				}
