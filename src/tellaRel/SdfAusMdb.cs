@@ -339,6 +339,7 @@ namespace tellaRel
 			{
 				bool bret = Init();
 				if (bret) bret = MdbLesen();
+				if (bret && !string.IsNullOrEmpty(m_LegInfo.EinUeberschrift)) bret = LegendenUeberschrift(m_LegInfo.Plu);
 				Schliessen();
 			}
 			catch (Exception ex)
