@@ -64,7 +64,7 @@ public class CFdoDienste : IDisposable
 		}
 
 		// GibProviderName reads m_ProviderKürzel, so the switch above must run first. It throws
-		// ApplicationException if the registry cannot be read.
+		// ApplicationException if the registry cannot be read or no provider matches.
 		m_ProviderName = GibProviderName();
 		m_Connection = null;
 		m_FgfGeometryFactory = new FgfGeometryFactory();
@@ -107,7 +107,7 @@ public class CFdoDienste : IDisposable
             // Only the message of the original exception is carried over.
             throw new ApplicationException(ex.Message);
 		}
-		if (text == "")
+		if (string.IsNullOrEmpty(text))
 		{
             throw new ApplicationException("kein geeigneter Provider installiert!");
 		}
@@ -130,6 +130,7 @@ public class CFdoDienste : IDisposable
 
 	public int SDFErzeugen(string SDFPfadEin)
 	{
+		IConnection connection = null;
 		try
 		{
 			IConnectionManager connectionManager = FeatureAccessManager.GetConnectionManager();
@@ -138,7 +139,7 @@ public class CFdoDienste : IDisposable
 			System.IO.File.Delete(SDFPfadEin);
 			// The store is created on a separate connection, which is closed before the path is
 			// reopened for writing.
-			IConnection connection = connectionManager.CreateConnection(m_ProviderName);
+			connection = connectionManager.CreateConnection(m_ProviderName);
 			ICreateDataStore createDataStore = (ICreateDataStore)connection.CreateCommand(CommandType.CommandType_CreateDataStore);
 			createDataStore.DataStoreProperties.SetProperty("File", SDFPfadEin);
 			createDataStore.Execute();
@@ -146,6 +147,7 @@ public class CFdoDienste : IDisposable
 		}
 		catch (Exception ex)
 		{
+			connection?.Close();
 			// Every failure in this block, not only the delete, is reported with this text, and 0
 			// is returned.
 			m_ErrAus = $"Fehler beim Löschen von {SDFPfadEin}\n{ex}";
@@ -215,12 +217,12 @@ public class CFdoDienste : IDisposable
 
 	public bool FeatureKlasseErzeugen(string Name)
 	{
-		// The name is recorded before the class is built, so after a failed attempt every later
-		// call for that name returns true without trying again.
+		// The name is recorded before the class is built, and forgotten again if that fails, so a
+		// later call for that name tries again.
 		if (!m_MapFeatureKlassen.ContainsKey(Name))
 		{
 			m_MapFeatureKlassen.Add(Name, null);
-            FeatureClass featureClass;
+            FeatureClass featureClass = null;
 			GeometricPropertyDefinition geometricPropertyDefinition;
 			IApplySchema applySchema;
 			try
@@ -245,6 +247,9 @@ public class CFdoDienste : IDisposable
 			}
 			catch (Exception ex)
 			{
+				// The failed class leaves the schema, so later applies go without it.
+				m_MapFeatureKlassen.Remove(Name);
+				m_Schema?.Classes.Remove(featureClass);
 				m_ErrAus = $"Fehler beim Erzeugen der FeatureKlasse {Name}\n{ex}";
 				return false;
 			}
@@ -452,7 +457,8 @@ public class CFdoDienste : IDisposable
 				{
 					return false;
 				}
-				insertCmd.Execute();
+				IFeatureReader featureReader = insertCmd.Execute();
+				featureReader.Close();
 			}
 			catch (Exception ex)
 			{
@@ -485,7 +491,8 @@ public class CFdoDienste : IDisposable
 				{
 					return false;
 				}
-				insertCmd.Execute();
+				IFeatureReader featureReader = insertCmd.Execute();
+				featureReader.Close();
 			}
 			catch (Exception ex)
 			{
@@ -579,7 +586,7 @@ public class CFdoDienste : IDisposable
 		if (!m_MapFeatureKlassen.ContainsKey(Name))
 		{
 			m_MapFeatureKlassen.Add(Name, null);
-			FeatureClass featureClass;
+			FeatureClass featureClass = null;
             GeometricPropertyDefinition geometricPropertyDefinition;
 			IApplySchema applySchema;
 			try
@@ -601,6 +608,9 @@ public class CFdoDienste : IDisposable
 			}
 			catch (Exception ex)
 			{
+				// The failed class leaves the schema, so later applies go without it.
+				m_MapFeatureKlassen.Remove(Name);
+				m_Schema?.Classes.Remove(featureClass);
 				m_ErrAus = $"Fehler beim Erzeugen der FeatureKlasse {Name}\n{ex}";
 				return false;
 			}
