@@ -238,13 +238,16 @@ namespace tellaRel
 					*XMax = Convert.ToDouble(DbObjektGrafischLesen["XMax"]);
 					*YMax = Convert.ToDouble(DbObjektGrafischLesen["YMax"]);
 					FlagFound = true;
-					DbObjektGrafischLesen.Close();
 				}
 			}
 			catch (Exception ex)
 			{
 				m_ErrAus = $"kann MinMax nicht ermitteln\n{ex.Message}\n{ex.StackTrace}";
 				return false;
+			}
+			finally
+			{
+				DbObjektGrafischLesen?.Close();
 			}
 
 			m_WUr = new Punkt(0.5 * (*XMin + *XMax), 0.5 * (*YMin + *YMax));
@@ -302,13 +305,16 @@ namespace tellaRel
 					int lNum = Convert.ToInt32(DbSchattierungLesen["ENum"]);
 					m_ENumSchatten = lNum;
 					FlagEnum = true;
-					DbSchattierungLesen.Close();
 				}
 			}
 			catch (Exception ex)
 			{
 				m_ErrAus = $"kann Schattierungsrahmen nicht ermitteln\n{ex.Message}\n{ex.StackTrace}";
 				return false;
+			}
+			finally
+			{
+				DbSchattierungLesen?.Close();
 			}
 
 			return FlagEnum;
@@ -355,6 +361,7 @@ namespace tellaRel
 			if (m_Fdo != null)
 				m_Fdo.VerbindungSchliessen();
 			m_MGERegeln.MdbSchliessen();
+			m_IstInit = false;
 		}
 
 		private bool LegendenUeberschrift(Punkt PUr)

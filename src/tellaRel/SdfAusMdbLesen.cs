@@ -83,31 +83,37 @@ namespace tellaRel
 			SFdoProp prop = null;
 			ArrayList punkte = null;
 			bool bret = true;
-			while (bret && DbElementeLesen.Read())
+			try
 			{
-				string eNum = Convert.ToString(DbElementeLesen["ENum"]);
-				if (prop != null && prop.ENum != eNum)
+				while (bret && DbElementeLesen.Read())
 				{
-					bret = Schreiben(punkte, prop);
-					prop = null;
+					string eNum = Convert.ToString(DbElementeLesen["ENum"]);
+					if (prop != null && prop.ENum != eNum)
+					{
+						bret = Schreiben(punkte, prop);
+						prop = null;
+					}
+					if (prop == null)
+					{
+						prop = new SFdoProp();
+						prop.ENum = eNum;
+						prop.Thema = Convert.ToString(DbElementeLesen["Thema"]);
+						prop.Tooltip = Convert.ToString(DbElementeLesen["Tooltip"]);
+						prop.ObjektBezeichner = m_EinObjektBezeichner;
+						Attribute?.Invoke(prop, DbElementeLesen);
+						punkte = new ArrayList();
+					}
+					Punkt pBlatt = new Punkt(Convert.ToDouble(DbElementeLesen["Rechts"]), Convert.ToDouble(DbElementeLesen["Hoch"]));
+					Punkt pKarte = pBlatt.Trans(m_WUr, m_EinKooUr, m_EinMasstab);
+					m_MinMaxW.Erweitern(pBlatt);
+					m_MinMaxZ.Erweitern(pKarte);
+					punkte.Add(pKarte);
 				}
-				if (prop == null)
-				{
-					prop = new SFdoProp();
-					prop.ENum = eNum;
-					prop.Thema = Convert.ToString(DbElementeLesen["Thema"]);
-					prop.Tooltip = Convert.ToString(DbElementeLesen["Tooltip"]);
-					prop.ObjektBezeichner = m_EinObjektBezeichner;
-					Attribute?.Invoke(prop, DbElementeLesen);
-					punkte = new ArrayList();
-				}
-				Punkt pBlatt = new Punkt(Convert.ToDouble(DbElementeLesen["Rechts"]), Convert.ToDouble(DbElementeLesen["Hoch"]));
-				Punkt pKarte = pBlatt.Trans(m_WUr, m_EinKooUr, m_EinMasstab);
-				m_MinMaxW.Erweitern(pBlatt);
-				m_MinMaxZ.Erweitern(pKarte);
-				punkte.Add(pKarte);
 			}
-			DbElementeLesen.Close();
+			finally
+			{
+				DbElementeLesen.Close();
+			}
 
 			if (bret && prop != null)
 				bret = Schreiben(punkte, prop);
