@@ -74,30 +74,28 @@ public class CFdoDienste : IDisposable
 
     public string GibProviderName()
 	{
-		string text = null;
+		string providerName = null;
 
 		try
 		{
 			IProviderRegistry providerRegistry = null;
 		    ProviderCollection providerCollection = null;
-		    Provider provider = null;
 		    // For SDF the pattern is "\.SDF\.", matched without regard to case against registered
 		    // provider names.
 		    string pattern = @"\." + this.m_ProviderKürzel + @"\.";
 			providerRegistry = FeatureAccessManager.GetProviderRegistry();
 			providerCollection = providerRegistry.GetProviders();
-			foreach (var item in providerCollection)
+			foreach (Provider provider in providerCollection)
 			{
-				provider = (Provider)item;
 				string name = provider.Name;
 				if (Regex.IsMatch(name, pattern, RegexOptions.IgnoreCase))
 				{
 					// Any non-null name compares greater than null, so the first match is taken,
 					// and a later match replaces it only if it sorts after it. The result is the
 					// matching name that sorts last.
-					if (string.Compare(name, text) > 0)
+					if (string.Compare(name, providerName) > 0)
 					{
-						text = name;
+						providerName = name;
 					}
 				}
 			}
@@ -107,11 +105,11 @@ public class CFdoDienste : IDisposable
             // Only the message of the original exception is carried over.
             throw new ApplicationException(ex.Message);
 		}
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(providerName))
 		{
             throw new ApplicationException("kein geeigneter Provider installiert!");
 		}
-		return text;
+		return providerName;
 	}
 
 	protected virtual void Dispose(bool disposing)
@@ -166,13 +164,11 @@ public class CFdoDienste : IDisposable
 
 		try
 		{
-			string text = null;
 			IConnectionManager connectionManager = FeatureAccessManager.GetConnectionManager();
 			m_Connection = connectionManager.CreateConnection(m_ProviderName);
 			// ReadOnly=TRUE or FALSE follows fgReadOnly. m_SDFPfad is set only after Open
 			// succeeds.
-			text = ((!fgReadOnly) ? $"File={SDFPfad};ReadOnly=FALSE" : $"File={SDFPfad};ReadOnly=TRUE");
-			m_Connection.ConnectionString = text;
+			m_Connection.ConnectionString = fgReadOnly ? $"File={SDFPfad};ReadOnly=TRUE" : $"File={SDFPfad};ReadOnly=FALSE";
 			m_Connection.Open();
 		}
 		catch (Exception ex)
@@ -329,9 +325,8 @@ public class CFdoDienste : IDisposable
 			// Numbers made here start at 1 for each instance and are not checked against ENum
 			// values supplied by the caller. A null ENum is not equal to "" and is passed through
 			// unnumbered.
-			int num = m_ENum + 1;
-			m_ENum = num;
-			value = $"{num}";
+			m_ENum++;
+			value = $"{m_ENum}";
 		}
 		else
 		{
@@ -410,24 +405,16 @@ public class CFdoDienste : IDisposable
 		// an empty list gives an empty array. Every element must be a COS.Punkt, or the cast
 		// throws.
 		double[] array = new double[PktFeld.Count * 2];
-		int num2 = 0;
-		if (0 < PktFeld.Count)
+		for (int i = 0; i < PktFeld.Count; i++)
 		{
-			do
-			{
-				COS.Punkt p = (COS.Punkt)PktFeld[num2];
-				int num3 = num2 * 2;
-				array[num3] = p.x;
-				array[num3 + 1] = p.y;
-				num2++;
-			}
-			while (num2 < PktFeld.Count);
+			COS.Punkt p = (COS.Punkt)PktFeld[i];
+			array[i * 2] = p.x;
+			array[i * 2 + 1] = p.y;
 		}
 		return array;
 	}
 	public bool SchreibePolylinie(string fcName, ArrayList PFeld, SFdoProp cvProp)
 	{
-		new PropertyValueCollection();
 		// Fewer than two points cannot form a line. The call writes nothing and still reports
 		// success.
 		if (PFeld.Count < 2)
@@ -545,14 +532,11 @@ public class CFdoDienste : IDisposable
 	{
         try
         {
-            string connectionString = null;
             IConnectionManager connectionManager = FeatureAccessManager.GetConnectionManager();
-            string providerName = m_ProviderName;
-            m_Connection = connectionManager.CreateConnection(providerName);
+            m_Connection = connectionManager.CreateConnection(m_ProviderName);
             // A shapefile connection names a folder rather than a file, and m_SDFPfad is left
             // unchanged.
-            connectionString = $"DefaultFileLocation={ShpOrdner}";
-            m_Connection.ConnectionString = connectionString;
+            m_Connection.ConnectionString = $"DefaultFileLocation={ShpOrdner}";
             m_Connection.Open();
         }
         catch (Exception ex)
@@ -652,20 +636,19 @@ public class CFdoDienste : IDisposable
 		{
 			SFdoProp sFdoProp;
 			ParameterValueCollection parameterValueCollection;
-			int num;
             IInsert insertCmd;
-			ArrayList list;
+			ArrayList punktListe;
 			try
 			{
 				insertCmd = (IInsert)m_Connection.CreateCommand(CommandType.CommandType_Insert);
 				insertCmd.SetFeatureClassName(fcName);
 				InsertParameterDefinieren(insertCmd);
-				num = 0;
+				int i = 0;
 				// PFeld is read at the same index as cvPropFeld, so it needs at least as many
 				// entries. Otherwise the index exception is caught and false is returned.
-				while (num < cvPropFeld.Count)
+				while (i < cvPropFeld.Count)
 				{
-					sFdoProp = cvPropFeld[num];
+					sFdoProp = cvPropFeld[i];
 					parameterValueCollection = new ParameterValueCollection();
 					parameterValueCollection.Add(new ParameterValue("pENum", new StringValue(sFdoProp.ENum)));
 					parameterValueCollection.Add(new ParameterValue("pThema", new StringValue(sFdoProp.Thema)));
@@ -680,10 +663,9 @@ public class CFdoDienste : IDisposable
 					parameterValueCollection.Add(new ParameterValue("pD1", new DoubleValue(sFdoProp.D1)));
 					parameterValueCollection.Add(new ParameterValue("pD2", new DoubleValue(sFdoProp.D2)));
 					parameterValueCollection.Add(new ParameterValue("pD3", new DoubleValue(sFdoProp.D3)));
-					COS.Punkt obj = PFeld[num];
-					list = new ArrayList();
-					list.Add(obj);
-					double[] array = DoubleFeldErzeugen(list);
+					punktListe = new ArrayList();
+					punktListe.Add(PFeld[i]);
+					double[] array = DoubleFeldErzeugen(punktListe);
 					// Each point is flattened to two ordinates and built with dimensionality 0,
 					// which means XY.
 					IPoint point = m_FgfGeometryFactory.CreatePoint(0, array);
@@ -694,7 +676,7 @@ public class CFdoDienste : IDisposable
 					{
 						insertCmd.BatchParameterValues.Add(parameterValueCollection);
 					}
-					num++;
+					i++;
 				}
 				IFeatureReader featureReader = insertCmd.Execute();
 				featureReader.Close();
