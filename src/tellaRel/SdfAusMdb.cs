@@ -22,7 +22,6 @@ namespace tellaRel
 		/// <param name="FdoProviderEin"></param>
 		public SdfAusMdb(CFdoDienste.eFdoProvider FdoProviderEin)
 		{
-			m_FdoProvider = CFdoDienste.eFdoProvider.SDF;
 			m_FdoProvider = FdoProviderEin;
 			m_EinSDFErzeugen = true;
 			m_MGERegeln = new CMGERegeln();
@@ -89,8 +88,8 @@ namespace tellaRel
 
 			try
 			{
-				string str1 = $"Provider=Microsoft.Jet.OLEDB.4.0;Data Source={m_EinMdbPfad};Persist Security Info=False";
-				m_MdbLesen = new System.Data.OleDb.OleDbConnection(str1);
+				string verbindungsText = $"Provider=Microsoft.Jet.OLEDB.4.0;Data Source={m_EinMdbPfad};Persist Security Info=False";
+				m_MdbLesen = new System.Data.OleDb.OleDbConnection(verbindungsText);
 				m_MdbLesen.Open();
 			}
 			catch (Exception ex)
@@ -98,30 +97,30 @@ namespace tellaRel
 				m_ErrAus = $"{ex.Message}\n{ex.StackTrace}"; return false;
 			}
 
-			string str3 = System.IO.Path.ChangeExtension(m_EinSdfPfad, "mdb");
+			string regelnMdbPfad = System.IO.Path.ChangeExtension(m_EinSdfPfad, "mdb");
 			if (m_EinSDFErzeugen)
 			{
-				if (System.IO.File.Exists(str3))
+				if (System.IO.File.Exists(regelnMdbPfad))
 				{
 					try
 					{
-						System.IO.File.Delete(str3);
+						System.IO.File.Delete(regelnMdbPfad);
 					}
 					catch (Exception ex)
 					{
-						m_ErrAus = $"kann Mdb: {str3} nicht löschen\n\n{ex.Message}";
+						m_ErrAus = $"kann Mdb: {regelnMdbPfad} nicht löschen\n\n{ex.Message}";
 						return false;
 					}
 				}
 
-				if (!m_MGERegeln.MdbAnlegen(m_EinMGERegelnVorlage, str3))
+				if (!m_MGERegeln.MdbAnlegen(m_EinMGERegelnVorlage, regelnMdbPfad))
 				{
 					m_ErrAus = m_MGERegeln.AusStatus;
 					return false;
 				}
 			}
 
-			if (!m_MGERegeln.MdbOeffnen(str3))
+			if (!m_MGERegeln.MdbOeffnen(regelnMdbPfad))
 			{
 				m_ErrAus = m_MGERegeln.AusStatus;
 				return false;
@@ -142,10 +141,7 @@ namespace tellaRel
 				}
 
 				m_Fdo = new CFdoDienste(m_FdoProvider);
-				if (m_Fdo.SDFErzeugen(m_EinSdfPfad) != 0)
-				{ 
-				}
-				else
+				if (m_Fdo.SDFErzeugen(m_EinSdfPfad) == 0)
 				{
 					m_ErrAus = $"kann SDF: {m_EinSdfPfad} nicht anlegen"; return false;
 				}
@@ -169,30 +165,20 @@ namespace tellaRel
 		{
 			try
 			{
-				if (AbdeckungenLesen())
-				{
-				}
-				else return false;
+				if (!AbdeckungenLesen())
+					return false;
 
-				if (PolygoneLesen())
-				{
-				}
-				else return false;
+				if (!PolygoneLesen())
+					return false;
 
-				if (PolylinienLesen())
-				{
-				}
-				else return false;
+				if (!PolylinienLesen())
+					return false;
 
-				if (SymboleLesen())
-				{
-				}
-				else return false;
+				if (!SymboleLesen())
+					return false;
 
-				if (TexteLesen())
-				{
-				}
-				else return false;
+				if (!TexteLesen())
+					return false;
 
 				return true;
 			}
@@ -205,9 +191,6 @@ namespace tellaRel
 
 		public unsafe bool GibMinMaxAnsichtsfenster(double* XMin, double* XMax, double* YMin, double* YMax)
 		{
-			string optSchatten = EinSQLENum;
-			int ksenum = ENumSchatten;
-
 			string AbfrageObjektGrafisch = string.Format("SELECT min(Rechts) as XMin, max(Rechts) as XMax, min(Hoch) as YMin, max(Hoch) as YMax "
 				+ "FROM T_Polygon e, T_Punkte_Innenliegende_Flaechen p "
 				+ "WHERE e.enum = p.enum AND p.UmringNr = 1 "
@@ -219,7 +202,7 @@ namespace tellaRel
 				+ "    AND p.UmringNr = 1  "
 				+ "    AND e.enum in ( {0} ) "
 				+ "    AND e.enum <> {1} "
-				+ ")", optSchatten, ksenum);
+				+ ")", EinSQLENum, ENumSchatten);
 
 			System.Data.OleDb.OleDbDataReader DbObjektGrafischLesen = null;
 			System.Data.OleDb.OleDbCommand DbCmdLesen = null;
@@ -252,9 +235,8 @@ namespace tellaRel
 
 			m_WUr = new Punkt(0.5 * (*XMin + *XMax), 0.5 * (*YMin + *YMax));
 
-			double lMasstab = m_EinMasstab;
-			m_AM_Masstab = lMasstab;
-			if (lMasstab == 0.0)
+			m_AM_Masstab = m_EinMasstab;
+			if (m_EinMasstab == 0.0)
 			{
 				m_EinKooUr = new Punkt(0.5 * (EinPunktLinksUnten.x + EinPunktRechtsOben.x), 0.5 * (EinPunktLinksUnten.y + EinPunktRechtsOben.y));
 
@@ -302,8 +284,7 @@ namespace tellaRel
 				DbSchattierungLesen = DbCmdSchattierungLesen.ExecuteReader();
 				if (DbSchattierungLesen.Read())
 				{
-					int lNum = Convert.ToInt32(DbSchattierungLesen["ENum"]);
-					m_ENumSchatten = lNum;
+					m_ENumSchatten = Convert.ToInt32(DbSchattierungLesen["ENum"]);
 					FlagEnum = true;
 				}
 			}
@@ -436,11 +417,8 @@ namespace tellaRel
 		{
 			set { 
 				m_EinTextfelder = value;
-				if (value.Count < 10)
-                                {
-					do m_EinTextfelder.Add("");
-					while (m_EinTextfelder.Count != 10);
-				}
+				while (m_EinTextfelder.Count < 10)
+					m_EinTextfelder.Add("");
 			}
 		}
 
