@@ -53,7 +53,6 @@ public class SFdoProp {
         D2 = 0;
         D1 = 0;
 
-        leer = "";
         T4 = leer;
         T3 = leer;
         T2 = leer;

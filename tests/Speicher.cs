@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Data.Sqlite;
 
-/// <summary>Reads back what a job wrote into a store.</summary>
+/// <summary>Reads back what the library wrote into a store.</summary>
 internal static class Speicher
 {
 	public static List<Dictionary<string, object>> Zeilen(string Pfad, string Tabelle)
